@@ -175,9 +175,9 @@ namespace PosService
             {
                 billdetail bd = new billdetail();
                 // Taxes come from every STS 'B' bill carrying this table number.
-                DataSet ds1 = getparamdataset("Select * from POS_Tax_trn a,pos_TaxCode b  where  a.taxid=b.id and Bill_no in(select  Bill_No from POS_Bill_Trn where tbl=@tbl and STS='B')", "tbl", new SqlParameter("@tbl", table));
+                DataSet dstax = getparamdataset("Select * from POS_Tax_trn a,pos_TaxCode b  where  a.taxid=b.id and Bill_no in(select  Bill_No from POS_Bill_Trn where tbl=@tbl and STS='B')", "tbl", new SqlParameter("@tbl", table));
                 List<taxtrn> lsttax = new List<taxtrn>();
-                foreach (DataRow dr in ds1.Tables[0].Rows)
+                foreach (DataRow dr in dstax.Tables[0].Rows)
                 {
                     // Tax lines with a zero amount are left out.
                     if (Convert.ToDouble(dr["TAXAMT"]) != 0)
@@ -652,8 +652,8 @@ namespace PosService
 
                 #region OrderCancel
                 List<ordercancellation> lstordcan = new List<ordercancellation>();
-                DataSet ds1; ds1 = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='C' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
-                foreach (DataRow dr in ds1.Tables[0].Rows)
+                DataSet dscan; dscan = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='C' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+                foreach (DataRow dr in dscan.Tables[0].Rows)
                 {
                     ordercancellation o = new ordercancellation();
                     o.date = Convert.ToDateTime(dr["DT"]).ToString("dd/MM/yyyy");
@@ -671,8 +671,8 @@ namespace PosService
 
                 #region NCKOT
                 List<nckot> lstnckot = new List<nckot>();
-                DataSet ds2; ds2 = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='Q' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
-                foreach (DataRow dr in ds2.Tables[0].Rows)
+                DataSet dsnc; dsnc = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='Q' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+                foreach (DataRow dr in dsnc.Tables[0].Rows)
                 {
                     nckot o = new nckot();
                     o.date = Convert.ToDateTime(dr["DT"]).ToString("dd/MM/yyyy");
@@ -689,8 +689,8 @@ namespace PosService
 
                 #region Billmodification  
                 List<billmodification> lstbillmod = new List<billmodification>();
-                DataSet ds3; ds3 = global.GetDataset("select * from POS_BILL_TRN_MOD where DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "' and SNO=1 order by DT asc,Bill_NO asc", "tbl");
-                foreach (DataRow dr in ds3.Tables[0].Rows)
+                DataSet dsbillmod; dsbillmod = global.GetDataset("select * from POS_BILL_TRN_MOD where DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "' and SNO=1 order by DT asc,Bill_NO asc", "tbl");
+                foreach (DataRow dr in dsbillmod.Tables[0].Rows)
                 {
                     DataSet ds4;
                     ds4 = global.GetDataset("Select * from POS_BILL_TRN_Data where  DT='" + Convert.ToDateTime(dr["dt"]).ToString("yyyy/MM/dd") + "' and POSID='" + dr["POSID"].ToString() + "' and BILL_No='" + dr["Bill_No"].ToString() + "' and Property_ID='" + dr["Property_ID"].ToString() + "'", "tbl1");
@@ -797,9 +797,9 @@ namespace PosService
             {
                 billdetail bd = new billdetail();
                 string shortcut = date;
-                DataSet ds1 = getparamdataset("Select * from POS_TAX_TRN_DATA a,POS_TAXCODE b  where  a.TAXID=b.ID and BILL_NO=@billno  and DT=@dt", "tbl", new SqlParameter("@billno", billno), new SqlParameter("@dt", Convert.ToDateTime(date).ToString("yyyy/MM/dd")));
+                DataSet dstax = getparamdataset("Select * from POS_TAX_TRN_DATA a,POS_TAXCODE b  where  a.TAXID=b.ID and BILL_NO=@billno  and DT=@dt", "tbl", new SqlParameter("@billno", billno), new SqlParameter("@dt", Convert.ToDateTime(date).ToString("yyyy/MM/dd")));
                 List<taxtrn> lsttax = new List<taxtrn>();
-                foreach (DataRow dr in ds1.Tables[0].Rows)
+                foreach (DataRow dr in dstax.Tables[0].Rows)
                 {
                     if (Convert.ToDouble(dr["TAXAMT"]) != 0)
                     {
@@ -2057,7 +2057,7 @@ namespace PosService
                 // literal, e.g. {"type":"RS"} goes out as "{\"type\":\"RS\"}".
                 string jsonstring = JsonConvert.SerializeObject(data);
                 StringContent content = new StringContent(jsonstring, Encoding.UTF8, "application/json");
-                HttpResponseMessage responseMessage = await _Client.PostAsync("https://reports.example/api/Response", content);
+                HttpResponseMessage responseMessage = await _Client.PostAsync(global.reporturl, content);
                 string resp = await responseMessage.Content.ReadAsStringAsync();
                 string d = resp;
             }
@@ -2420,6 +2420,7 @@ namespace PosService
         protected override async Task ExecuteAsync(CancellationToken stoppingToken)
         {
             global.connString = _config.GetConnectionString("conn");
+            global.reporturl = _config["ReportUrl"];
 
             // getsqldata runs before the first await, so host start-up waits until POS_COMP has
             // been read. The client id it sets is part of every poll URL below.
@@ -2434,7 +2435,7 @@ namespace PosService
                     _Client.DefaultRequestHeaders.Accept.Clear();
                     _Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     _Client.DefaultRequestHeaders.Add("Authorization", "YOUR_API_KEY");
-                    HttpResponseMessage responseMessage = await _Client.GetAsync("https://reports.example/api/Response?clientid=" + global.clientid);
+                    HttpResponseMessage responseMessage = await _Client.GetAsync(global.reporturl + "?clientid=" + global.clientid);
                     string resp = await responseMessage.Content.ReadAsStringAsync();
                     // The endpoint answers with a JSON string, and an empty string means no
                     // pending request. A body of null deserializes to null, which passes this

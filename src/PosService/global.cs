@@ -11,6 +11,10 @@ namespace PosService
         /// Empty until set; GetDataset needs it first.
         /// </summary>
         public static string connString = "";
+        /// <summary>
+        /// The reporting endpoint, polled for requests and posted the replies; set from ReportUrl.
+        /// </summary>
+        public static string reporturl = "";
         public static string clientid = "";
         public static string companyName = "";
         #region "Dataset" 

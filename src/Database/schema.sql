@@ -1,0 +1,42 @@
+-- Schema of the POS and front-office database that the service reads (T-SQL; runs unchanged on SQL Server).
+-- Each _DATA table holds the same columns as the current table beside it, for closed days.
+
+CREATE TABLE POS_COMP (Client_ID int, Property_ID int, Comp_Name varchar(100));
+CREATE TABLE POS_POS_MST (ID int, POS_DESC varchar(50));
+CREATE TABLE POS_Floor_Mst (ID int, Floor_Desc varchar(50));
+CREATE TABLE POS_Table_Mst (POSID int, Floor int, Table_No varchar(10));
+CREATE TABLE POS_BILL_TRN (Property_ID int, POSID int, Bill_No int, DT datetime, Time datetime, Tbl varchar(10), Pax int, UID varchar(20), STW varchar(50), Sub_Total float, Disc float, Taxable float, NonTaxable float, Tax1 float, Tax2 float, Tax3 float, Tax4 float, Total float, Remark varchar(200), STS varchar(1));
+CREATE TABLE POS_BILL_TRN_DATA (Property_ID int, POSID int, Bill_No int, DT datetime, Time datetime, Tbl varchar(10), Pax int, UID varchar(20), STW varchar(50), Sub_Total float, Disc float, Taxable float, NonTaxable float, Tax1 float, Tax2 float, Tax3 float, Tax4 float, Total float, Remark varchar(200), STS varchar(1));
+CREATE TABLE POS_BILL_TRN_MOD (Property_ID int, POSID int, Bill_No int, SNO int, DT datetime, Time datetime, UID varchar(20), AUID varchar(20), DV_TIME datetime, Total float);
+CREATE TABLE POS_ORDER_TRN (Property_ID int, POSID int, Order_No int, DT datetime, Time datetime, Tbl varchar(10), Pax int, UID varchar(20), STW varchar(50), Bill_No int, Total float, Comp_Guest varchar(100), Remark varchar(200), STS varchar(1));
+CREATE TABLE POS_ORDER_TRN_DATA (Property_ID int, POSID int, Order_No int, DT datetime, Time datetime, Tbl varchar(10), Pax int, UID varchar(20), STW varchar(50), Bill_No int, Total float, Comp_Guest varchar(100), Remark varchar(200), STS varchar(1));
+CREATE TABLE POS_ORDER_TRN_MOD (Property_ID int, POSID int, Order_No int, Sno int, DT datetime, Time datetime, UID varchar(20), Bill_No int);
+CREATE TABLE POS_ITEM_TRN (POSID int, Order_No int, S_No int, DT datetime, ItemID int, Item_Qty float, Item_Rate float, Item_Disc float, STS varchar(1));
+CREATE TABLE POS_ITEM_TRN_DATA (POSID int, Order_No int, S_No int, DT datetime, ItemID int, Item_Qty float, Item_Rate float, Item_Disc float, STS varchar(1));
+CREATE TABLE POS_ITEM_TRN_MOD (POSID int, Order_No int, SN int, DT datetime, ItemID int, Item_Qty float, Item_Rate float, Item_Disc float);
+CREATE TABLE POS_Item_Mst (ID int, Item_Desc varchar(100), CatID int, Item_Open bit);
+CREATE TABLE POS_CAT_MST (ID int, Cat_Desc varchar(50), GrpID int);
+CREATE TABLE POS_Group_Mst (ID int, Grp_Desc varchar(50));
+CREATE TABLE POS_Item_Deviation (POSID int, Order_No int, S_No int, DT datetime, ItemID int, Item_Desc varchar(100));
+CREATE TABLE POS_TaxCode (ID int, TaxName varchar(50));
+CREATE TABLE POS_Tax_trn (Bill_No int, DT datetime, TaxID int, TaxOnAmt float, TaxAmt float);
+CREATE TABLE POS_TAX_TRN_DATA (Bill_No int, DT datetime, TaxID int, TaxOnAmt float, TaxAmt float);
+CREATE TABLE POS_REC_TRN (Bill_No int, DT datetime, SettID int, Amount float);
+CREATE TABLE POS_REC_TRN_DATA (Bill_No int, DT datetime, SettID int, Amount float);
+CREATE TABLE POS_SETTLEMENT_MST (ID int, Sett_Desc varchar(50));
+CREATE TABLE POS_Transaction_Log (DT datetime, TRN varchar(20), Ref_No varchar(20), UID varchar(20), IPADD varchar(50));
+CREATE TABLE POS_CARD_TRN (Head varchar(10), Rec float, Pay float);
+CREATE TABLE POS_Guest (ID int, GuestName varchar(100), Flag varchar(1));
+CREATE TABLE FO_Config (App_Date datetime);
+CREATE TABLE FO_Room_Type_Mst (ID int, Room_Type varchar(50), Status varchar(1));
+CREATE TABLE FO_Room_Mst (RoomNo varchar(10), Room_Type int, Room_Status varchar(1));
+CREATE TABLE FO_Block_Room (Room_No varchar(10), From_Date datetime, To_Date datetime);
+CREATE TABLE FO_Reservation (Res_No int, DT datetime, GuestID int, Company int, Arrival_Date datetime, Departure_Date datetime, Status varchar(1));
+CREATE TABLE FO_Reservation_Detail (Res_No int, DT datetime, Room_Type int, Tot_Rooms int, Adult int, Tariff float);
+CREATE TABLE FO_Company_Master (ID int, Name varchar(100), GST_No varchar(20));
+CREATE TABLE FO_Checkin (Property_ID int, GR_No int, Arrival_Date datetime, Adult int, CompID int, Bill_No int, Status varchar(1));
+CREATE TABLE FO_Checkin_Detail (Property_ID int, GR_No int, SN int, GuestID int, Room_No varchar(10), Arr_Date datetime, Exp_Date datetime, Dep_Date datetime, Status varchar(1));
+CREATE TABLE FO_Bill_Mst (Bill_No int, DT datetime, Reg_No int, Amount float, CGST float, SGST float, IGST float, CESS float, Total float, Status varchar(1));
+CREATE TABLE FO_BILL_TRN (DT datetime, TRN_RefNo varchar(20), TRN_Type varchar(10), Room_No varchar(10), Amount float, Disc float, CGST float, SGST float, IGST float, CESS float, UID varchar(20), Remark varchar(200), Status varchar(1));
+CREATE TABLE FO_TRANSACTION_HEAD_MST (Code varchar(10), Name varchar(50));
+CREATE TABLE FO_REC_TRN (DT datetime, Res_No int, GR_No int, Amount float, Status varchar(1));

@@ -1422,6 +1422,7 @@ namespace PosService
                         r.dt = fromdate.Day;
                         r.val = Convert.ToInt32(item);
                         l1.Add(r);
+                        fromdate = fromdate.AddDays(1);
                     }
                     o.dtval = l1;
                     lstoccupancy.Add(o);
@@ -1438,6 +1439,7 @@ namespace PosService
                         r.dt = fromdate.Day;
                         r.val = Convert.ToInt32(item);
                         l1.Add(r);
+                        fromdate = fromdate.AddDays(1);
                     }
                     o.dtval = l1;
                     lstoccupancy.Add(o);
@@ -1454,6 +1456,7 @@ namespace PosService
                         r.dt = fromdate.Day;
                         r.val = Convert.ToInt32(item);
                         l1.Add(r);
+                        fromdate = fromdate.AddDays(1);
                     }
                     o.dtval = l1;
                     lstoccupancy.Add(o);
@@ -1470,6 +1473,7 @@ namespace PosService
                         r.dt = fromdate.Day;
                         r.val = Convert.ToInt32(item);
                         l1.Add(r);
+                        fromdate = fromdate.AddDays(1);
                     }
                     o.dtval = l1;
                     lstoccupancy.Add(o);

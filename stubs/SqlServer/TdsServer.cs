@@ -74,7 +74,7 @@ namespace SqlServerStub
                         {
                             0x12 => PreLogin(),
                             0x10 => Login(),
-                            0x01 => Execute(Encoding.Unicode.GetString(body, HeadersLength(body), body.Length - HeadersLength(body)), null),
+                            0x01 => Execute(Encoding.Unicode.GetString(body.AsSpan(HeadersLength(body))), null),
                             0x03 => Rpc(body),
                             _ => null
                         };

@@ -1477,6 +1477,7 @@ namespace PosService
                     }
                     o.dtval = l1;
                     lstoccupancy.Add(o);
+                    fromdate = fdate;
                 }
                 return lstoccupancy;
             }

@@ -256,7 +256,7 @@ namespace PosService.Tests
         }
 
         [Fact]
-        public void OA_OccupancyGivesEachRowItsOwnDays()
+        public void OA_OccupancyGivesEachRowOfEveryRoomTypeItsOwnDays()
         {
             JToken rows = Ask("mgr$OA#01/11/2026#03/11/2026");
             Assert.Equal(new[]
@@ -266,6 +266,11 @@ namespace PosService.Tests
                 "Deluxe Block Rooms 1=0 2=1 3=1",
                 "Deluxe Occupied Rooms 1=0 2=1 3=1",
                 "Deluxe Available Rooms 1=3 2=0 3=2",
+                "Suite Total Rooms 1=2 2=2 3=2",
+                "Suite Reserved Rooms 1=0 2=0 3=0",
+                "Suite Block Rooms 1=1 2=0 3=0",
+                "Suite Occupied Rooms 1=0 2=0 3=0",
+                "Suite Available Rooms 1=1 2=2 3=2",
             }, rows.Select(r => r["roomtype"] + " " + r["status"] + string.Concat(r["dtval"].Select(d => " " + d["dt"] + "=" + d["val"]))));
         }
 

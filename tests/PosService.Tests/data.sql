@@ -57,11 +57,12 @@ INSERT INTO POS_ITEM_TRN_MOD VALUES (1, 1, 1, '2026/11/01', 1, 2, 20, 0), (1, 1,
 INSERT INTO POS_BILL_TRN_MOD VALUES (3, 1, 1, 1, '2026/11/01', '2026/11/01 12:30:00', 'anil', 'mgr', '2026/11/01 13:00:00', 900);
 INSERT INTO POS_Transaction_Log VALUES ('2026/11/01 20:15:00', 'REPRINT', '1', 'anil', '127.0.0.1');
 
--- Front office, business date 2026/11/02: rooms 101-104 of type Deluxe, 103 blocked, 101 checked in, 102 checked out.
+-- Front office, business date 2026/11/02: rooms 101-104 of type Deluxe, 103 blocked, 101 checked in, 102 checked out;
+-- rooms 201-202 of type Suite, neither occupied nor vacant, 201 blocked on 2026/11/01 only.
 INSERT INTO FO_Config VALUES ('2026/11/02');
-INSERT INTO FO_Room_Type_Mst VALUES (1, 'Deluxe', 'A'), (2, 'Old Wing', 'I');
-INSERT INTO FO_Room_Mst VALUES ('101', 1, 'O'), ('102', 1, 'V'), ('103', 1, 'V'), ('104', 1, 'D');
-INSERT INTO FO_Block_Room VALUES ('103', '2026/11/02', '2026/11/03');
+INSERT INTO FO_Room_Type_Mst VALUES (1, 'Deluxe', 'A'), (2, 'Old Wing', 'I'), (3, 'Suite', 'A');
+INSERT INTO FO_Room_Mst VALUES ('101', 1, 'O'), ('102', 1, 'V'), ('103', 1, 'V'), ('104', 1, 'D'), ('201', 3, 'D'), ('202', 3, 'D');
+INSERT INTO FO_Block_Room VALUES ('103', '2026/11/02', '2026/11/03'), ('201', '2026/11/01', '2026/11/01');
 INSERT INTO POS_Guest VALUES (1, 'Asha Rao', 'F'), (2, 'Vikram', 'F');
 INSERT INTO FO_Company_Master VALUES (1, 'Acme Ltd', '29ABC');
 INSERT INTO FO_Reservation VALUES (1, '2026/10/20', 1, 1, '2026/11/02', '2026/11/04', 'A'), (2, '2026/10/21', 2, NULL, '2026/11/01', '2026/11/02', 'A');

@@ -2050,7 +2050,7 @@ namespace PosService
         {
             try
             {
-                HttpClient _Client = new HttpClient();
+                using HttpClient _Client = new HttpClient();
                 _Client.DefaultRequestHeaders.Accept.Clear();
                 _Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 _Client.DefaultRequestHeaders.Add("Authorization", "YOUR_API_KEY");
@@ -2061,8 +2061,8 @@ namespace PosService
                 // data is already JSON text. Serializing it again sends it as a JSON string
                 // literal, e.g. {"type":"RS"} goes out as "{\"type\":\"RS\"}".
                 string jsonstring = JsonConvert.SerializeObject(data);
-                StringContent content = new StringContent(jsonstring, Encoding.UTF8, "application/json");
-                HttpResponseMessage responseMessage = await _Client.PostAsync(global.reporturl, content);
+                using StringContent content = new StringContent(jsonstring, Encoding.UTF8, "application/json");
+                using HttpResponseMessage responseMessage = await _Client.PostAsync(global.reporturl, content);
                 string resp = await responseMessage.Content.ReadAsStringAsync();
                 string d = resp;
             }
@@ -2095,6 +2095,15 @@ namespace PosService
                 DataSet ds = global.GetDataset("select * from FO_Bill_Mst where dt>='" + fromdate.ToString("yyyy/MM/dd") + "' and dt<='" + todate.ToString("yyyy/MM/dd") + "' and status<>'C'", "tbl");
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
+                    // Reset per bill, so a bill with no check-in row keeps nothing of the last.
+                    arr = DateTime.Now;
+                    dep = DateTime.Now;
+                    days = 0;
+                    adult = 0;
+                    guestname = "";
+                    companyname = "";
+                    gstin = "";
+                    roomno = "";
                     DataSet ds1 = global.GetDataset("select * from Fo_Checkin a,Fo_checkin_Detail b,POS_Guest c where a.gr_no=b.gr_no and a.Property_id=b.property_id and b.guestid=c.id and c.flag='F' and b.sn=1 and Bill_No='" + dr["bill_no"].ToString() + "'", "misc");
                     foreach (DataRow dr1 in ds1.Tables[0].Rows)
                     {
@@ -2305,7 +2314,7 @@ namespace PosService
                     }
                 }
 
-                DataSet ds7; ds7 = global.GetDataset("select distinct count(Bill_No) as bills from POS_BILL_trn_MOD where DT='" + DateTime.Now.ToString("yyyy/MM/dd") + "'", "tbl");
+                DataSet ds7; ds7 = global.GetDataset("select count(distinct Bill_No) as bills from POS_BILL_trn_MOD where DT='" + DateTime.Now.ToString("yyyy/MM/dd") + "'", "tbl");
                 foreach (DataRow dr in ds7.Tables[0].Rows)
                 {
                     if (dr[0].ToString() != "")
@@ -2436,11 +2445,11 @@ namespace PosService
                 try
                 {
                     #region sqlpolling
-                    HttpClient _Client = new HttpClient();
+                    using HttpClient _Client = new HttpClient();
                     _Client.DefaultRequestHeaders.Accept.Clear();
                     _Client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                     _Client.DefaultRequestHeaders.Add("Authorization", "YOUR_API_KEY");
-                    HttpResponseMessage responseMessage = await _Client.GetAsync(global.reporturl + "?clientid=" + global.clientid);
+                    using HttpResponseMessage responseMessage = await _Client.GetAsync(global.reporturl + "?clientid=" + global.clientid);
                     string resp = await responseMessage.Content.ReadAsStringAsync();
                     // The endpoint answers with a JSON string, and an empty string means no
                     // pending request. A body of null deserializes to null, which passes this

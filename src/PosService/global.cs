@@ -26,7 +26,7 @@ namespace PosService
         {
             try
             {
-                var conn = new SqlConnection();
+                using var conn = new SqlConnection();
                 conn.ConnectionString = connString;
                 conn.Open();
                 var adapter = new SqlDataAdapter(strsql, conn);

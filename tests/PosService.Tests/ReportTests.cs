@@ -141,6 +141,22 @@ namespace PosService.Tests
         }
 
         [Fact]
+        public void FailedQuery_GivesItsConnectionBackToThePool()
+        {
+            string conn = global.connString;
+            global.connString = conn + ";Max Pool Size=1;Connect Timeout=3";
+            try
+            {
+                Assert.Null(global.GetDataset("select * from NOPE", "tbl"));
+                Assert.NotNull(global.GetDataset("select 1 as one", "tbl"));
+            }
+            finally
+            {
+                global.connString = conn;
+            }
+        }
+
+        [Fact]
         public void SS_SalesSummary()
         {
             JToken s = Ask("mgr$SS#01/11/2026#02/11/2026");
@@ -290,8 +306,11 @@ namespace PosService.Tests
         [Fact]
         public void FB_FrontOfficeBillRegister()
         {
+            // A bill with no check-in row keeps the starting values, with today as its dates.
+            string today = DateTime.Now.ToString("dd/MM/yyyy");
             AssertRows(Ask("mgr$FB#01/11/2026#03/11/2026"), "dt,billno,guestname,companyname,gstin,roomno,arrival_date,departure_date,period,pax,cgstamount,sgstamount,igstamount,othamount,Total,Paid",
-                "02/11/2026|601|Vikram|Acme Ltd|29ABC|102|30/10/2026|02/11/2026|2|1|300|300|0|0|5600|2000");
+                "02/11/2026|601|Vikram|Acme Ltd|29ABC|102|30/10/2026|02/11/2026|2|1|300|300|0|0|5600|2000",
+                "03/11/2026|602|||||" + today + "|" + today + "|0|0|50|50|0|0|1000|0");
         }
 
         [Fact]

@@ -58,7 +58,7 @@ INSERT INTO POS_BILL_TRN_MOD VALUES (3, 1, 1, 1, '2026/11/01', '2026/11/01 12:30
 INSERT INTO POS_Transaction_Log VALUES ('2026/11/01 20:15:00', 'REPRINT', '1', 'anil', '127.0.0.1');
 
 -- Front office, business date 2026/11/02: rooms 101-104 of type Deluxe, 103 blocked, 101 checked in, 102 checked out;
--- rooms 201-202 of type Suite, neither occupied nor vacant, 201 blocked on 2026/11/01 only.
+-- rooms 201-202 of type Suite, neither occupied nor vacant, 201 blocked on 2026/11/01 only. Bill 602 has no check-in.
 INSERT INTO FO_Config VALUES ('2026/11/02');
 INSERT INTO FO_Room_Type_Mst VALUES (1, 'Deluxe', 'A'), (2, 'Old Wing', 'I'), (3, 'Suite', 'A');
 INSERT INTO FO_Room_Mst VALUES ('101', 1, 'O'), ('102', 1, 'V'), ('103', 1, 'V'), ('104', 1, 'D'), ('201', 3, 'D'), ('202', 3, 'D');
@@ -69,7 +69,7 @@ INSERT INTO FO_Reservation VALUES (1, '2026/10/20', 1, 1, '2026/11/02', '2026/11
 INSERT INTO FO_Reservation_Detail VALUES (1, '2026/10/20', 1, 2, 2, 3000), (2, '2026/10/21', 1, 1, 1, 2500);
 INSERT INTO FO_Checkin VALUES (3, 1, '2026/11/02 14:00:00', 2, NULL, NULL, 'I'), (3, 2, '2026/10/30 14:00:00', 1, 1, 601, 'O');
 INSERT INTO FO_Checkin_Detail VALUES (3, 1, 1, 1, '101', '2026/11/02', '2026/11/04', NULL, 'I'), (3, 2, 1, 2, '102', '2026/10/30', '2026/11/02', '2026/11/02', 'O');
-INSERT INTO FO_Bill_Mst VALUES (601, '2026/11/02', 2, 5600, 300, 300, 0, 0, 6200, 'A');
+INSERT INTO FO_Bill_Mst VALUES (601, '2026/11/02', 2, 5600, 300, 300, 0, 0, 6200, 'A'), (602, '2026/11/03', 9, 1000, 50, 50, 0, 0, 1100, 'A');
 INSERT INTO FO_REC_TRN VALUES ('2026/10/25', 1, NULL, 1000, 'A'), ('2026/11/02', NULL, 2, 2000, 'A'), ('2026/11/02', NULL, 2, 500, 'C');
 INSERT INTO FO_BILL_TRN VALUES ('2026/11/01', 'R1', 'RENT', '101', 2000, 10, 90, 90, 0, 0, 'fd1', 'room rent', 'A'), ('2026/11/01', 'R2', 'RENT', '102', 2000, 0, 0, 0, 0, 0, 'fd1', 'void', 'C');
 INSERT INTO FO_TRANSACTION_HEAD_MST VALUES ('RENT', 'Room Rent');

@@ -271,7 +271,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -355,7 +355,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -373,7 +373,7 @@ namespace PosService
                 DataSet ds;
                 // compsale sums item value for STS 'Q' item rows in the range. With no rows, SUM
                 // is NULL and compsale stays 0.
-                ds = global.GetDataset("select sum(item_qty*item_rate) from POS_Item_trn_Data where STS='Q' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "'", "tbl");
+                ds = global.GetDataset("select sum(item_qty*item_rate) from POS_Item_trn_Data where STS='Q' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "'", "tbl");
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     if (dr[0].ToString() != "")
@@ -387,7 +387,7 @@ namespace PosService
                 // An aggregate without GROUP BY always returns exactly one row, even for an empty
                 // range, with count 0 and NULL sums. The checks below turn those NULLs into zero
                 // strings, so lstsale always has exactly one entry.
-                ds1 = global.GetDataset("select count(Bill_no) as bills,sum(Total) as totalsales,sum(sub_Total-disc) as netsales,sum(DISC) as discount,sum(Tax1+Tax2+Tax3+Tax4) as Tax,sum(pax) as pax from POS_BILL_TRN_Data  where  DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' and STS<>'C'", "tbl");
+                ds1 = global.GetDataset("select count(Bill_no) as bills,sum(Total) as totalsales,sum(sub_Total-disc) as netsales,sum(DISC) as discount,sum(Tax1+Tax2+Tax3+Tax4) as Tax,sum(pax) as pax from POS_BILL_TRN_Data  where  DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "' and STS<>'C'", "tbl");
                 List<sale> lstsale = new List<sale>();
                 foreach (DataRow dr in ds1.Tables[0].Rows)
                 {
@@ -455,7 +455,7 @@ namespace PosService
                     s.compsale = compsale.ToString("0.00");
                     lstsale.Add(s);
                 }
-                DataSet ds2; ds2 = global.GetDataset("select sum(TAXONAMT) as taxable,sum(TaxAmt) as tax,TAXNAME from POS_TAX_TRN_DATA a,POS_TAXCODE b where a.TAXID=b.ID and  DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' group by TAXNAME", "tbl");
+                DataSet ds2; ds2 = global.GetDataset("select sum(TAXONAMT) as taxable,sum(TaxAmt) as tax,TAXNAME from POS_TAX_TRN_DATA a,POS_TAXCODE b where a.TAXID=b.ID and  DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "' group by TAXNAME", "tbl");
                 List<Tax> lsttax = new List<Tax>();
                 foreach (DataRow dr in ds2.Tables[0].Rows)
                 {
@@ -480,7 +480,7 @@ namespace PosService
                     }
                     lsttax.Add(t);
                 }
-                DataSet ds3; ds3 = global.GetDataset("select sum(Amount) as Amt,SETT_DESC from POS_REC_TRN_DATA a,POS_SETTLEMENT_MST b where a.SETTID=b.ID and  DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' group by SETT_DESC", "tbl");
+                DataSet ds3; ds3 = global.GetDataset("select sum(Amount) as Amt,SETT_DESC from POS_REC_TRN_DATA a,POS_SETTLEMENT_MST b where a.SETTID=b.ID and  DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "' group by SETT_DESC", "tbl");
                 List<collection> lstcollection = new List<collection>();
                 foreach (DataRow dr in ds3.Tables[0].Rows)
                 {
@@ -506,7 +506,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -521,7 +521,7 @@ namespace PosService
             {
                 double compsale = 0;
                 List<menusummary> lstmenusummary = new List<menusummary>();
-                DataSet ds; ds = global.GetDataset("select ITEMID,d.ITEM_DESC,b.CAT_DESC,c.GRP_DESC,a.ITEM_QTY,a.ITEM_RATE,a.ITEM_DISC,a.STS from POS_Item_trn_Data a,POS_ITEM_MST d,POS_CAT_MST b,POS_Group_Mst c where a.ITEMID=d.ID and d.catid=b.id and b.GRPID=c.ID and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' and Order_No in(Select Order_No from POS_ORDER_TRN_DATA where STS<>'C' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "')", "tbl");
+                DataSet ds; ds = global.GetDataset("select ITEMID,d.ITEM_DESC,b.CAT_DESC,c.GRP_DESC,a.ITEM_QTY,a.ITEM_RATE,a.ITEM_DISC,a.STS from POS_Item_trn_Data a,POS_ITEM_MST d,POS_CAT_MST b,POS_Group_Mst c where a.ITEMID=d.ID and d.catid=b.id and b.GRPID=c.ID and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "' and Order_No in(Select Order_No from POS_ORDER_TRN_DATA where STS<>'C' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "')", "tbl");
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     bool isfound = false;
@@ -571,7 +571,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -642,8 +642,8 @@ namespace PosService
                             }
                         }
 
-                        o.newamount = Convert.ToDouble(newamt);
-                        o.oldamount = Convert.ToDouble(oldamt);
+                        o.newamount = newamt;
+                        o.oldamount = oldamt;
                         o.reason = dr["Remark"].ToString();
                         lstordmod.Add(o);
                     }
@@ -652,7 +652,7 @@ namespace PosService
 
                 #region OrderCancel
                 List<ordercancellation> lstordcan = new List<ordercancellation>();
-                DataSet dscan; dscan = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='C' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+                DataSet dscan; dscan = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='C' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and  DT<='" + todate.ToString("yyyy/MM/dd") + "' ", "tbl");
                 foreach (DataRow dr in dscan.Tables[0].Rows)
                 {
                     ordercancellation o = new ordercancellation();
@@ -671,7 +671,7 @@ namespace PosService
 
                 #region NCKOT
                 List<nckot> lstnckot = new List<nckot>();
-                DataSet dsnc; dsnc = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='Q' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+                DataSet dsnc; dsnc = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='Q' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and  DT<='" + todate.ToString("yyyy/MM/dd") + "' ", "tbl");
                 foreach (DataRow dr in dsnc.Tables[0].Rows)
                 {
                     nckot o = new nckot();
@@ -713,7 +713,7 @@ namespace PosService
 
                 #region Cancelled Bill   
                 List<cancelledbill> lstcancelbill = new List<cancelledbill>();
-                DataSet ds5; ds5 = global.GetDataset("Select * from POS_BILL_TRN_Data where sts='C' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+                DataSet ds5; ds5 = global.GetDataset("Select * from POS_BILL_TRN_Data where sts='C' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and  DT<='" + todate.ToString("yyyy/MM/dd") + "' ", "tbl");
                 foreach (DataRow dr in ds5.Tables[0].Rows)
                 {
                     cancelledbill b = new cancelledbill();
@@ -738,7 +738,7 @@ namespace PosService
 
                 #region Discounted Bill                  
                 List<discountedbill> lstdiscountedbill = new List<discountedbill>();
-                DataSet ds6; ds6 = global.GetDataset("Select * from POS_BILL_TRN_Data where Disc<>0 and STS<>'C' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+                DataSet ds6; ds6 = global.GetDataset("Select * from POS_BILL_TRN_Data where Disc<>0 and STS<>'C' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and  DT<='" + todate.ToString("yyyy/MM/dd") + "' ", "tbl");
                 foreach (DataRow dr in ds6.Tables[0].Rows)
                 {
                     discountedbill d = new discountedbill();
@@ -754,7 +754,7 @@ namespace PosService
                 #endregion
 
                 #region Reprint              
-                DataSet dsrep = global.GetDataset("Select * from POS_Transaction_Log where TRN='REPRINT' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+                DataSet dsrep = global.GetDataset("Select * from POS_Transaction_Log where TRN='REPRINT' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and  DT<='" + todate.ToString("yyyy/MM/dd") + "' ", "tbl");
                 List<reprintedbill> lstreprintedbill = new List<reprintedbill>();
                 foreach (DataRow dr in dsrep.Tables[0].Rows)
                 {
@@ -782,7 +782,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -882,7 +882,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -939,7 +939,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -994,7 +994,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -1061,7 +1061,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -1136,7 +1136,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog(ex.Message.ToString());
+                writelog(ex.Message);
                 return null;
             }
         }
@@ -1224,7 +1224,7 @@ namespace PosService
                 // arrivals at 0 instead of discarding the whole status.
                 try
                 {
-                    DataSet dsrev = global.GetDataset("select A.RES_NO,c.GuestName,d.Name,b.Arrival_Date,b.Departure_Date,e.Room_Type,a.Adult,a.Tot_Rooms from FO_Reservation_Detail a,  POS_Guest c,FO_Room_Type_MST e,FO_Reservation b left outer join FO_Company_Master d on b.Company=d.ID where a.Room_Type=e.ID and b.GuestID=c.ID and a.RES_No=b.Res_No and a.DT=b.DT and b.Arrival_Date='" + Convert.ToDateTime(dt).ToString("yyyy/MM/dd") + "'", "tbl");
+                    DataSet dsrev = global.GetDataset("select A.RES_NO,c.GuestName,d.Name,b.Arrival_Date,b.Departure_Date,e.Room_Type,a.Adult,a.Tot_Rooms from FO_Reservation_Detail a,  POS_Guest c,FO_Room_Type_MST e,FO_Reservation b left outer join FO_Company_Master d on b.Company=d.ID where a.Room_Type=e.ID and b.GuestID=c.ID and a.RES_No=b.Res_No and a.DT=b.DT and b.Arrival_Date='" + dt.ToString("yyyy/MM/dd") + "'", "tbl");
                     foreach (DataRow dr in dsrev.Tables[0].Rows)
                     {
                         // Adds Tot_Rooms per reservation detail row, so the figure counts rooms
@@ -1241,7 +1241,7 @@ namespace PosService
                 // Counts detail rows of flag 'F' guests whose Arr_Date equals the business date.
                 // Rows with status 'C' on either table are excluded; the check-out count below
                 // follows the same rule on DEP_DATE.
-                DataSet ds3 = global.GetDataset("select count(*) from FO_Checkin a,FO_Checkin_Detail b,POS_Guest c where a.GR_No=b.GR_No and b.guestid=c.id  and c.flag='F' and a.status<>'C' and b.Arr_Date='" + Convert.ToDateTime(dt).ToString("yyyy/MM/dd") + "' and b.Status<>'C'", "tbl");
+                DataSet ds3 = global.GetDataset("select count(*) from FO_Checkin a,FO_Checkin_Detail b,POS_Guest c where a.GR_No=b.GR_No and b.guestid=c.id  and c.flag='F' and a.status<>'C' and b.Arr_Date='" + dt.ToString("yyyy/MM/dd") + "' and b.Status<>'C'", "tbl");
                 foreach (DataRow dr in ds3.Tables[0].Rows)
                 {
                     if (dr[0].ToString() != "")
@@ -1252,7 +1252,7 @@ namespace PosService
                 fs.totalcheckin = totci.ToString();
 
                 int totco = 0;
-                DataSet ds4 = global.GetDataset("select count(*) from FO_Checkin a,FO_Checkin_Detail b,POS_Guest c where a.GR_No=b.GR_No and b.guestid=c.id  and c.flag='F' and a.status<>'C' and  b.DEP_DATE='" + Convert.ToDateTime(dt).ToString("yyyy/MM/dd") + "' and b.Status<>'C'", "tbl");
+                DataSet ds4 = global.GetDataset("select count(*) from FO_Checkin a,FO_Checkin_Detail b,POS_Guest c where a.GR_No=b.GR_No and b.guestid=c.id  and c.flag='F' and a.status<>'C' and  b.DEP_DATE='" + dt.ToString("yyyy/MM/dd") + "' and b.Status<>'C'", "tbl");
                 foreach (DataRow dr in ds4.Tables[0].Rows)
                 {
                     if (dr[0].ToString() != "")
@@ -1266,7 +1266,7 @@ namespace PosService
                 double totbillvalue = 0;
                 // Bill value and collection below cover the business date only and exclude status
                 // 'C'.
-                DataSet ds5bill = global.GetDataset("select sum(Total) from FO_Bill_MST where Status<>'C' and DT='" + Convert.ToDateTime(dt).ToString("yyyy/MM/dd") + "'", "tbl");
+                DataSet ds5bill = global.GetDataset("select sum(Total) from FO_Bill_MST where Status<>'C' and DT='" + dt.ToString("yyyy/MM/dd") + "'", "tbl");
                 foreach (DataRow dr in ds5bill.Tables[0].Rows)
                 {
                     if (dr[0].ToString() != "")
@@ -1279,7 +1279,7 @@ namespace PosService
 
 
                 double totcollvalue = 0;
-                DataSet ds5coll = global.GetDataset("select sum(Amount) from FO_REC_TRN where Status<>'C' and DT='" + Convert.ToDateTime(dt).ToString("yyyy/MM/dd") + "'", "tbl");
+                DataSet ds5coll = global.GetDataset("select sum(Amount) from FO_REC_TRN where Status<>'C' and DT='" + dt.ToString("yyyy/MM/dd") + "'", "tbl");
                 foreach (DataRow dr in ds5coll.Tables[0].Rows)
                 {
                     if (dr[0].ToString() != "")
@@ -1293,7 +1293,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("sendFOStatus Ex:" + ex.Message.ToString());
+                writelog("sendFOStatus Ex:" + ex.Message);
                 return null;
             }
         }
@@ -1483,7 +1483,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("sendFOOccupancy Ex:" + ex.Message.ToString());
+                writelog("sendFOOccupancy Ex:" + ex.Message);
                 return null;
             }
         }
@@ -1573,7 +1573,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("sendFOReservation Ex:" + ex.Message.ToString());
+                writelog("sendFOReservation Ex:" + ex.Message);
                 return null;
             }
         }
@@ -1641,7 +1641,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("sendFOTransaction Ex:" + ex.Message.ToString());
+                writelog("sendFOTransaction Ex:" + ex.Message);
                 return null;
             }
         }
@@ -1658,8 +1658,8 @@ namespace PosService
             {
                 string reqdata = req;
                 string[] arr = req.Split('$');
-                string username = arr[0].ToString();
-                string type = arr[1].ToString();
+                string username = arr[0];
+                string type = arr[1];
                 // The reply is built in layers. The report object is serialized into r.data as a
                 // JSON string, r is serialized again, and UploadData serializes the result once
                 // more. A report {"bills":"3"} therefore leaves as a JSON string holding an object
@@ -1859,7 +1859,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("Senddata Ex:" + ex.Message.ToString());
+                writelog("Senddata Ex:" + ex.Message);
                 // This blocks the calling thread, and with it the polling loop, for two seconds
                 // after any failure in parsing or building the reply.
                 Thread.Sleep(2000);
@@ -1872,7 +1872,7 @@ namespace PosService
         private List<nckot> NCKOTReport(DateTime fromdate, DateTime todate)
         {
             List<nckot> lstnckot = new List<nckot>();
-            DataSet ds; ds = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='Q' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+            DataSet ds; ds = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='Q' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and  DT<='" + todate.ToString("yyyy/MM/dd") + "' ", "tbl");
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 nckot o = new nckot();
@@ -1905,7 +1905,7 @@ namespace PosService
         private List<cancelledbill> VoidBillReport(DateTime fromdate, DateTime todate)
         {
             List<cancelledbill> lstcancelbill = new List<cancelledbill>();
-            DataSet ds = global.GetDataset("Select * from POS_BILL_TRN_Data where sts='C' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+            DataSet ds = global.GetDataset("Select * from POS_BILL_TRN_Data where sts='C' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and  DT<='" + todate.ToString("yyyy/MM/dd") + "' ", "tbl");
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 cancelledbill b = new cancelledbill();
@@ -1933,7 +1933,7 @@ namespace PosService
         private List<ordercancellation> VoidKOTReport(DateTime fromdate, DateTime todate)
         {
             List<ordercancellation> lstordercancel = new List<ordercancellation>();
-            DataSet ds = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='C' and DT>='" + Convert.ToDateTime(fromdate).ToString("yyyy/MM/dd") + "' and  DT<='" + Convert.ToDateTime(todate).ToString("yyyy/MM/dd") + "' ", "tbl");
+            DataSet ds = global.GetDataset("Select * from POS_ORDER_TRN_Data where sts='C' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and  DT<='" + todate.ToString("yyyy/MM/dd") + "' ", "tbl");
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 ordercancellation o = new ordercancellation();
@@ -1952,7 +1952,7 @@ namespace PosService
                     }
                 }
 
-                o.amount = Convert.ToDouble(amt);
+                o.amount = amt;
                 o.tbl = dr["Tbl"].ToString();
                 o.userid = dr["UID"].ToString();
                 o.reason = dr["Remark"].ToString();
@@ -2031,8 +2031,8 @@ namespace PosService
                         }
                     }
 
-                    o.newamount = Convert.ToDouble(newamt);
-                    o.oldamount = Convert.ToDouble(oldamt);
+                    o.newamount = newamt;
+                    o.oldamount = oldamt;
                     o.reason = dr["Remark"].ToString();
                     lstordmod.Add(o);
                 }
@@ -2068,7 +2068,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("UploadData: " + ex.Message.ToString());
+                writelog("UploadData: " + ex.Message);
             }
         }
 
@@ -2170,7 +2170,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("sendFOBillRegister Ex:" + ex.Message.ToString());
+                writelog("sendFOBillRegister Ex:" + ex.Message);
                 return null;
             }
         }
@@ -2397,7 +2397,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("SendCurrentSale Ex:" + ex.Message.ToString());
+                writelog("SendCurrentSale Ex:" + ex.Message);
                 return null;
             }
         }
@@ -2420,7 +2420,7 @@ namespace PosService
             }
             catch (Exception ex)
             {
-                writelog("getsqldata: " + ex.Message.ToString());
+                writelog("getsqldata: " + ex.Message);
                 Thread.Sleep(5000);
                 getsqldata();
             }
@@ -2476,7 +2476,7 @@ namespace PosService
                 }
                 catch (Exception ex)
                 {
-                    writelog(ex.Message.ToString());
+                    writelog(ex.Message);
                     // A failed poll, e.g. with the remote endpoint unreachable, waits 10 seconds
                     // instead of 7 before the next try.
                     await Task.Delay(10000, stoppingToken);

@@ -93,7 +93,6 @@ namespace PosService
             time = "";
             amount = "";
             Color cl = Color.White;
-            SqlCommand cmd = new SqlCommand();
             DataSet ds = global.GetDataset("select sts,Total from POS_BILL_TRN where  POSID='" + posid + "' AND STS='B' and tbl='" + tableNo + "'", "tbl");
             if (ds.Tables[0].Rows.Count > 0)
             {
@@ -214,7 +213,6 @@ namespace PosService
                 // item list comes back empty.
                 DataSet ds = getparamdataset("select * from pos_Item_trn a, pos_item_mst b where a.itemid=b.id  and posid=@posid  and order_no in (select Order_no from pos_ORder_Trn where posid=@posid  and tbl=@tbl and Bill_No=@billno) ", "tbl", new SqlParameter("@posid", posid), new SqlParameter("@tbl", table), new SqlParameter("@billno", bd.billno ?? ""));
                 List<itemtrn> lstitemtrn = new List<itemtrn>();
-                double discount = 0;
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     itemtrn t = new itemtrn();
@@ -294,7 +292,6 @@ namespace PosService
                 od.table = dr["TBL"].ToString();
                 od.pax = dr["PAX"].ToString();
                 DataSet ds1 = getparamdataset("select * from pos_Item_trn a, pos_item_mst b where a.itemid=b.id  and posid=@posid  and order_no=@orderno ", "tbl", new SqlParameter("@posid", dr["POSID"].ToString()), new SqlParameter("@orderno", dr["ORDER_NO"].ToString()));
-                double discount = 0;
                 foreach (DataRow dr1 in ds1.Tables[0].Rows)
                 {
                     orderitem o = new orderitem();
@@ -383,7 +380,7 @@ namespace PosService
                 }
 
 
-                DataSet ds1; ;
+                DataSet ds1;
                 // An aggregate without GROUP BY always returns exactly one row, even for an empty
                 // range, with count 0 and NULL sums. The checks below turn those NULLs into zero
                 // strings, so lstsale always has exactly one entry.
@@ -519,7 +516,6 @@ namespace PosService
         {
             try
             {
-                double compsale = 0;
                 List<menusummary> lstmenusummary = new List<menusummary>();
                 DataSet ds; ds = global.GetDataset("select ITEMID,d.ITEM_DESC,b.CAT_DESC,c.GRP_DESC,a.ITEM_QTY,a.ITEM_RATE,a.ITEM_DISC,a.STS from POS_Item_trn_Data a,POS_ITEM_MST d,POS_CAT_MST b,POS_Group_Mst c where a.ITEMID=d.ID and d.catid=b.id and b.GRPID=c.ID and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "' and Order_No in(Select Order_No from POS_ORDER_TRN_DATA where STS<>'C' and DT>='" + fromdate.ToString("yyyy/MM/dd") + "' and DT<='" + todate.ToString("yyyy/MM/dd") + "')", "tbl");
                 foreach (DataRow dr in ds.Tables[0].Rows)
@@ -796,7 +792,6 @@ namespace PosService
             try
             {
                 billdetail bd = new billdetail();
-                string shortcut = date;
                 DataSet dstax = getparamdataset("Select * from POS_TAX_TRN_DATA a,POS_TAXCODE b  where  a.TAXID=b.ID and BILL_NO=@billno  and DT=@dt", "tbl", new SqlParameter("@billno", billno), new SqlParameter("@dt", Convert.ToDateTime(date).ToString("yyyy/MM/dd")));
                 List<taxtrn> lsttax = new List<taxtrn>();
                 foreach (DataRow dr in dstax.Tables[0].Rows)
@@ -831,7 +826,6 @@ namespace PosService
                 // ?? "" keeps @billno from being null, which SqlClient would not send.
                 DataSet ds = getparamdataset("select * from pos_Item_trn_Data a, pos_item_mst b where a.itemid=b.id  and posid=@posid  and order_no in (select Order_no from pos_ORder_Trn_Data where posid=@posid   and Bill_No=@billno) ", "tbl", new SqlParameter("@posid", posid), new SqlParameter("@billno", bd.billno ?? ""));
                 List<itemtrn> lstitemtrn = new List<itemtrn>();
-                double discount = 0;
                 foreach (DataRow dr in ds.Tables[0].Rows)
                 {
                     itemtrn t = new itemtrn();
@@ -912,7 +906,6 @@ namespace PosService
                     orderdetail.pax = dr["pax"].ToString();
                     DataSet ds = getparamdataset("select * from pos_Item_trn_Data a, pos_item_mst b where a.itemid=b.id  and posid=@posid  and order_no=@orderno and DT=@dt ", "tbl", new SqlParameter("@posid", dr["POSID"].ToString()), new SqlParameter("@orderno", orderno), new SqlParameter("@dt", Convert.ToDateTime(date).ToString("yyyy/MM/dd")));
                     List<orderitem> lstorderitemtrn = new List<orderitem>();
-                    double discount = 0;
                     foreach (DataRow dr1 in ds.Tables[0].Rows)
                     {
                         orderitem o = new orderitem();
@@ -967,7 +960,6 @@ namespace PosService
                     orderdetail.pax = dr["pax"].ToString();
                     DataSet ds = getparamdataset("select * from pos_Item_trn_Data a, pos_item_mst b where a.itemid=b.id  and posid=@posid  and order_no=@orderno and DT=@dt ", "tbl", new SqlParameter("@posid", dr["POSID"].ToString()), new SqlParameter("@orderno", dr["ORDER_NO"].ToString()), new SqlParameter("@dt", Convert.ToDateTime(date).ToString("yyyy/MM/dd")));
                     List<orderitem> lstorderitemtrn = new List<orderitem>();
-                    double discount = 0;
                     foreach (DataRow dr1 in ds.Tables[0].Rows)
                     {
                         orderitem o = new orderitem();
@@ -1311,7 +1303,6 @@ namespace PosService
                 List<occupancy> lstoccupancy = new List<occupancy>();
                 foreach (DataRow dr1 in dsroomtype.Tables[0].Rows)
                 {
-                    System.Collections.ArrayList lststatus = new System.Collections.ArrayList();
                     int totroom = 0;
                     // This counts every room of the type, whatever its Room_Status.
                     DataSet tot; tot = global.GetDataset("select count(*) from FO_Room_mst where Room_Type='" + dr1["ID"].ToString() + "'", "tbl");
@@ -1321,9 +1312,6 @@ namespace PosService
                     {
                         totroom = Convert.ToInt32(dr[0]);
                     }
-                    lststatus = new System.Collections.ArrayList();
-                    lststatus.Add(dr1["Room_Type"].ToString());
-                    lststatus.Add("Reserved Rooms");
                     int resrooms = 0;
                     fdate = fromdate;
                     System.Collections.ArrayList lst = new System.Collections.ArrayList();
@@ -1356,7 +1344,6 @@ namespace PosService
                         lstres.Add(resrooms.ToString());
 
                         int blrooms = 0;
-                        blrooms = 0;
                         DataSet ds5;
                         ds5 = global.GetDataset("select count(*) from FO_Block_Room a,FO_Room_Mst b,FO_ROOM_TYPE_MST c where a.Room_No=b.RoomNo and b.Room_Type=c.ID and c.ID='" + dr1["ID"].ToString() + "' and From_Date<='" + dt.ToString("yyyy/MM/dd") + "' and To_Date>='" + dt.ToString("yyyy/MM/dd") + "'", "tbl");
                         foreach (DataRow dr in ds5.Tables[0].Rows)
@@ -1368,7 +1355,6 @@ namespace PosService
                         }
                         lstblock.Add(blrooms.ToString());
                         int ocrooms = 0;
-                        ocrooms = 0;
                         DataSet ds6;
 
                         // A room counts as occupied on day d when Arr_Date <= d < EXP_Date, the
@@ -2064,7 +2050,6 @@ namespace PosService
                 using StringContent content = new StringContent(jsonstring, Encoding.UTF8, "application/json");
                 using HttpResponseMessage responseMessage = await _Client.PostAsync(global.reporturl, content);
                 string resp = await responseMessage.Content.ReadAsStringAsync();
-                string d = resp;
             }
             catch (Exception ex)
             {

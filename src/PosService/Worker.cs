@@ -140,7 +140,7 @@ namespace PosService
         /// </summary>
         private List<TableStatus> sendTableStatus()
         {
-            List<TableStatus> lsttalestatus = new List<TableStatus>();
+            List<TableStatus> lsttablestatus = new List<TableStatus>();
             DataSet ds = global.GetDataset("select a.POSID,POS_DESC,Floor_Desc,Table_No from POS_Table_Mst a left outer join POS_POS_MSt b on a.POSID=b.ID left outer join POS_Floor_Mst c on a.Floor=c.ID", "tbl");
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
@@ -148,21 +148,21 @@ namespace PosService
                 t.outletname = dr["POS_DESC"].ToString();
                 t.section = dr["Floor_Desc"].ToString();
                 t.tableno = dr["Table_No"].ToString();
-                string st;
-                string st1;
-                string st2;
+                string stw;
+                string time;
+                string amount;
                 // DataRow lookups fall back to a case-insensitive match, so "Posid" reads the
                 // POSID column.
-                t.tablestatus = findcolor(dr["Table_No"].ToString(), dr["Posid"].ToString(), out st, out st1, out st2);
-                // Joins the three parts with single spaces. For a billed table st1 and st2 are
+                t.tablestatus = findcolor(dr["Table_No"].ToString(), dr["Posid"].ToString(), out stw, out time, out amount);
+                // Joins the three parts with single spaces. For a billed table time and amount are
                 // empty, e.g. "Amount: 350  " with trailing spaces.
-                t.steward = st + " " + st1 + " " + st2;
+                t.steward = stw + " " + time + " " + amount;
                 if (t.tablestatus != Color.White)
                 {
-                    lsttalestatus.Add(t);
+                    lsttablestatus.Add(t);
                 }
             }
-            return lsttalestatus;
+            return lsttablestatus;
         }
         /// <summary>
         /// Returns the bill view for a table that has an STS 'B' bill: taxes, header fields and
@@ -1486,20 +1486,20 @@ namespace PosService
             }
             return guestname;
         }
-        private string findcompanyname(string guestid)
+        private string findcompanyname(string companyid)
         {
-            string guestname = "";
-            DataSet ds = global.GetDataset("select Name from fo_company_master where ID='" + guestid + "'", "tbl");
+            string companyname = "";
+            DataSet ds = global.GetDataset("select Name from fo_company_master where ID='" + companyid + "'", "tbl");
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
-                guestname = dr["Name"].ToString();
+                companyname = dr["Name"].ToString();
             }
-            return guestname;
+            return companyname;
         }
-        private string findroomtype(string guestid)
+        private string findroomtype(string roomtypeid)
         {
             string typename = "";
-            DataSet ds = global.GetDataset("select Room_Type from FO_Room_Type_Mst where ID='" + guestid + "'", "tbl");
+            DataSet ds = global.GetDataset("select Room_Type from FO_Room_Type_Mst where ID='" + roomtypeid + "'", "tbl");
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 typename = dr["Room_Type"].ToString();
